@@ -8,10 +8,9 @@ namespace RalraRo
 	class Resources
 	{
 		/// <summary>
-		/// Shared across all callers; Get fails if no resource manager has been assigned to this
-		/// field.
+		/// Shared across all callers; reads the messages embedded from Resources.resx.
 		/// </summary>
-		static ResourceManager	c_resMgr;
+		static ResourceManager	c_resMgr = new ResourceManager("RalraRo.Resources", typeof(Resources).Assembly);
 
 		public static string Get(string name)
 		{
