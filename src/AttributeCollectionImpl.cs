@@ -8,6 +8,142 @@ namespace RalraRo.Ldap
 	 "System.Drawing.Design.UITypeEditor, System.Drawing")]
 	internal partial class AttributeCollectionImpl : AttributeCollection, ILdapCollection
 	{
+		/// <summary>
+		/// Reads the names of the entry's attributes and creates each attribute with its values.
+		/// </summary>
+		public unsafe AttributeCollectionImpl(Connection connection, SearchResult searchResult,
+			ldapmsg* entryMessage, Options options, String dn)
+		{
+			berelement* ber = null;
+			ushort* szName;
+
+			m_disposed = false;
+			m_deleted = false;
+			m_dn = dn;
+			m_attributes = new Attributes();
+			m_options = options;
+			m_connection = connection;
+			m_searchResult = searchResult;
+			m_entryMessage = entryMessage;
+
+			szName = Module.ldap_first_attributeW(connection.GetLDAP(), entryMessage, &ber);
+			while (null != szName)
+			{
+				String name = new String((char*)szName);
+				Module.ldap_memfreeW(szName);
+				m_attributes.Add(AttributeImpl.CreateExisting(connection, searchResult, entryMessage, options, this, dn, name));
+				szName = Module.ldap_next_attributeW(connection.GetLDAP(), entryMessage, ber);
+			}
+			if (null != ber)
+			{
+				Module.ber_free(ber, 0);
+			}
+		}
+
+		/// <summary>
+		/// Adds a value to the attribute, creating the attribute when the entry has none by that
+		/// name.
+		/// </summary>
+		public override Attribute Add(String attributeName, String value)
+		{
+			checkDeleted();
+			if (m_attributes.Exists(attributeName))
+			{
+				AttributeImpl attribute = m_attributes.GetItem(attributeName);
+				attribute.Values.Add(value);
+				return attribute;
+			}
+			return add(AttributeImpl.CreateNew(m_connection, m_searchResult, m_options, this, m_dn, attributeName, value));
+		}
+
+		public override Attribute AddFromFile(String attributeName, String filename)
+		{
+			checkDeleted();
+			if (m_attributes.Exists(attributeName))
+			{
+				AttributeImpl attribute = m_attributes.GetItem(attributeName);
+				attribute.Values.AddFromFile(filename);
+				return attribute;
+			}
+			return add(AttributeImpl.CreateNewFromFile(m_connection, m_searchResult, m_options, this, m_dn, attributeName, filename));
+		}
+
+		public override bool Exists(String attributeName)
+		{
+			return m_attributes.Exists(attributeName);
+		}
+
+		public override int Count
+		{
+			get
+			{
+				return m_attributes.GetCount();
+			}
+		}
+
+		public override Attribute this[String index]
+		{
+			get
+			{
+				return m_attributes.GetItem(index);
+			}
+		}
+
+		public override Attribute this[int index]
+		{
+			get
+			{
+				return m_attributes.GetItem(index);
+			}
+		}
+
+		public override IEnumerator GetEnumerator()
+		{
+			return m_attributes.GetValueEnumerator();
+		}
+
+		public void OnItemDeleted(ILdapCollectionItem item)
+		{
+			m_attributes.Remove((Attribute)item);
+		}
+
+		/// <summary>
+		/// Called when the entry is deleted: every attribute and value goes with it.
+		/// </summary>
+		public void OnParentDeleted()
+		{
+			m_deleted = true;
+			foreach(AttributeImpl attribute in this)
+			{
+				attribute.OnParentDeleted();
+			}
+		}
+
+		/// <summary>
+		/// Passes a renamed entry's new RDN value to its naming attribute.
+		/// </summary>
+		public void OnValueModified(String name, String valueFrom, String valueTo)
+		{
+			if (m_attributes.Exists(name))
+			{
+				m_attributes.GetItem(name).OnValueModified(valueFrom, valueTo);
+			}
+		}
+
+		private Attribute add(AttributeImpl attribute)
+		{
+			m_attributes.Add(attribute);
+			return attribute;
+		}
+
+		private void checkDeleted()
+		{
+			if (m_deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+		}
+
 		protected virtual void Dispose(bool disposing)
 		{
 			if(!m_disposed)
@@ -15,7 +151,7 @@ namespace RalraRo.Ldap
 				if(disposing)
 				{
 					// Dispose managed resources.
-					foreach(Attribute attribute in m_attributes)
+					foreach(Attribute attribute in this)
 					{
 						attribute.Dispose();
 					}
@@ -106,6 +242,11 @@ namespace RalraRo.Ldap
 			public IEnumerator GetValueEnumerator()
 			{
 				return base.BaseGetAllValues().GetEnumerator();
+			}
+			
+			public void Add(AttributeImpl attribute)
+			{
+				base.BaseAdd(attribute.Name, attribute);
 			}
 			
 			public void Remove(Attribute attribute)

@@ -57,6 +57,65 @@ namespace RalraRo.Ldap
 			m_searchResult = searchResult;
 		}
 		
+		public override String Name
+		{
+			get
+			{
+				return m_name;
+			}
+		}
+
+		public override ValueCollection Values
+		{
+			get
+			{
+				return m_values;
+			}
+		}
+
+		public override bool IsDeleted
+		{
+			get
+			{
+				return m_deleted;
+			}
+		}
+
+		/// <summary>
+		/// Deletes the attribute with all its values from the entry on the server.
+		/// </summary>
+		public override void Delete()
+		{
+			if (m_deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+			Utilities.Modify(m_connection, m_dn, m_name, new uint[] { Utilities.LDAP_MOD_DELETE }, new Byte[][] { null });
+			OnParentDeleted();
+			m_attributeCollection.OnItemDeleted(this);
+		}
+
+		/// <summary>
+		/// Called by the values when the last one was deleted, which removes the attribute on the
+		/// server too.
+		/// </summary>
+		public void OnItemDeleted(ILdapCollectionItem item)
+		{
+			m_deleted = true;
+			m_attributeCollection.OnItemDeleted(this);
+		}
+
+		public void OnParentDeleted()
+		{
+			m_deleted = true;
+			m_values.OnParentDeleted();
+		}
+
+		public void OnValueModified(String valueFrom, String valueTo)
+		{
+			m_values.OnValueModified(valueFrom, valueTo);
+		}
+
 		protected virtual void Dispose(bool disposing)
 		{
 			if(!m_disposed)

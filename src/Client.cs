@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Runtime.InteropServices;
 using Microsoft.VisualC;
 
 namespace RalraRo.Ldap
@@ -218,6 +219,127 @@ namespace RalraRo.Ldap
 			// search logic.
 			return Search(@base, filter, scope, attributeNames, timeout, false);
 		}
+
+		/// <summary>
+		/// Connects to the Ldap server on the given port with the given credentials.
+		/// </summary>
+		/// <param name="serverName">The Ldap Server name to connect to.</param>
+		/// <param name="port">The port to use, or -1 for 389, or 636 with SSL.</param>
+		/// <param name="userName">The username to use to connect to the Ldap server.</param>
+		/// <param name="password">The password to use to connect to the Ldap server</param>
+		/// <param name="useSSL">If true, an SSL connection will be made.</param>
+		public void Connect(string serverName, int port, string userName, string password, bool useSSL)
+		{
+			checkDisposed();
+			c_License.Check();
+			m_connection.Connect(serverName, port, userName, password, useSSL, m_options);
+		}
+
+		/// <summary>
+		/// Performs an Ldap search operation with the specified parameters.
+		/// </summary>
+		/// <param name="base">The base of the search.</param>
+		/// <param name="filter">The search filter.</param>
+		/// <param name="scope">The search scope.</param>
+		/// <param name="attributeNames">A string collection of attribute names to be returned.</param>
+		/// <param name="timeout">The search timeout in seconds.</param>
+		/// <param name="attributesOnly">If true, the attributes are returned without values.</param>
+		/// <returns>The resulting entries from the query.</returns>
+		public unsafe EntryCollection Search(string @base, string filter, Scope scope, StringCollection attributeNames, int timeout, bool attributesOnly)
+		{
+			checkDisposed();
+			m_connection.CheckConnection();
+
+			ushort* szBase = (ushort*)Marshal.StringToHGlobalUni(@base).ToPointer();
+			ushort* szFilter = (ushort*)Marshal.StringToHGlobalUni(filter).ToPointer();
+			ushort** attributes = null;
+			ldapmsg* message = null;
+			l_timeval time;
+			uint result;
+
+			try
+			{
+				// A null list asks for every attribute.
+				if (null != attributeNames)
+				{
+					attributes = (ushort**)Module.@new((uint)((attributeNames.Count + 1) * sizeof(ushort*)));
+					for (int i = 0; i < attributeNames.Count; i++)
+					{
+						attributes[i] = (ushort*)Marshal.StringToHGlobalUni(attributeNames[i]).ToPointer();
+					}
+					attributes[attributeNames.Count] = null;
+				}
+				time.tv_sec = timeout;
+				time.tv_usec = 0;
+				result = Module.ldap_search_ext_sW(m_connection.GetLDAP(), szBase, (uint)scope, szFilter, attributes,
+					attributesOnly ? 1u : 0u, null, null, (NoTimeout == timeout) ? null : &time,
+					(uint)m_options.GetSearchSizeLimit(), &message);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(new IntPtr(szBase));
+				Marshal.FreeHGlobal(new IntPtr(szFilter));
+				Utilities.FreeStringArray(attributes);
+			}
+
+			// A result past the size limit still holds the entries that came back.
+			if (LDAP_SUCCESS != result && LDAP_SIZELIMIT_EXCEEDED != result)
+			{
+				if (null != message)
+				{
+					Module.ldap_msgfree(message);
+				}
+				throw new LdapNetworkLibraryException((int)result);
+			}
+			return new EntryCollectionImpl(m_connection, new SearchResult(message), m_options);
+		}
+
+		/// <summary>
+		/// Closes the connection to the Ldap server.
+		/// </summary>
+		public void Close()
+		{
+			m_connection.Close();
+		}
+
+		/// <summary>
+		/// The protocol version used by the next Connect.
+		/// </summary>
+		public ProtocolVersion ProtocolVersion
+		{
+			get { return m_options.GetProtocolVersion(); }
+			set { m_options.SetProtocolVersion(value); }
+		}
+
+		/// <summary>
+		/// The most entries a search returns; NoSearchLimit for no limit.
+		/// </summary>
+		public int SearchSizeLimit
+		{
+			get { return m_options.GetSearchSizeLimit(); }
+			set { m_options.SetSearchSizeLimit(value); }
+		}
+
+		/// <summary>
+		/// The encoding between string values and the bytes on the server.
+		/// </summary>
+		public System.Text.Encoding Encoding
+		{
+			get { return m_options.GetEncoding(); }
+			set { m_options.SetEncoding(value); }
+		}
+
+		private void checkDisposed()
+		{
+			if (m_disposed)
+			{
+				throw new ObjectDisposedException(RalraRo.Resources.Get("ObjectDisposed"));
+			}
+		}
+
+		private const uint LDAP_SUCCESS = 0;
+		private const uint LDAP_SIZELIMIT_EXCEEDED = 4;
+
 		#region IDisposable Support
 
 		/// <summary>

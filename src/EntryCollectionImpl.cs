@@ -19,8 +19,7 @@ namespace RalraRo.Ldap
 		/// </summary>
 		private RalraRo.Ldap.SearchResult m_searchResult;
 		/// <summary>
-		/// Stays null until the first enumeration fills it; CopyTo reads its Count directly and so
-		/// relies on that having happened.
+		/// Stays null until the first read (enumeration, Count, the indexer or CopyTo) fills it.
 		/// </summary>
 		private System.Collections.ArrayList m_entries;
 
@@ -74,6 +73,8 @@ namespace RalraRo.Ldap
 			{
 				throw new ArgumentNullException();
 			}
+			this.createEntryArray();
+			this.sort();
 			// An empty destination is rejected even when there is nothing to copy, because any
 			// index is then at or past its length.
 			if (index >= array.Length)
@@ -105,6 +106,34 @@ namespace RalraRo.Ldap
 			SortBy(attributeName, SortDirection.Ascending);
 		}
 
+		/// <summary>
+		/// Adds a sort level by an attribute name; the next read sorts the entries.
+		/// </summary>
+		/// <param name="attributeName">The attribute name to sort by</param>
+		/// <param name="sortDirection">The direction of this level</param>
+		public override void SortBy(string attributeName, SortDirection sortDirection)
+		{
+			m_entryComparer.AddSort(attributeName, sortDirection);
+			m_sorted = false;
+		}
+
+		/// <summary>
+		/// Clears every sort level.
+		/// </summary>
+		public override void ClearSort()
+		{
+			m_entryComparer.ClearSort();
+		}
+
+		/// <summary>
+		/// Drops an entry that was deleted from the directory.
+		/// </summary>
+		/// <param name="item">The deleted entry</param>
+		public void OnItemDeleted(ILdapCollectionItem item)
+		{
+			m_entries.Remove(item);
+		}
+
 		#endregion // Public Methods
 
 		#region Public Properties
@@ -123,6 +152,31 @@ namespace RalraRo.Ldap
 		public override object SyncRoot
 		{
 			get {return this;}
+		}
+
+		/// <summary>
+		/// Gets the number of entries.
+		/// </summary>
+		public override int Count
+		{
+			get
+			{
+				this.createEntryArray();
+				return m_entries.Count;
+			}
+		}
+
+		/// <summary>
+		/// Gets the entry at an index, in the sorted order.
+		/// </summary>
+		public override Entry this[int index]
+		{
+			get
+			{
+				this.createEntryArray();
+				this.sort();
+				return (Entry)m_entries[index];
+			}
 		}
 
 		#endregion // Public Properties

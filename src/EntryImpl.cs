@@ -1,6 +1,7 @@
 namespace RalraRo.Ldap
 {
 	using System;
+	using System.Runtime.InteropServices;
 
 	internal partial class EntryImpl : Entry, ILdapCollectionItem
 	{
@@ -49,6 +50,141 @@ namespace RalraRo.Ldap
 			GC.SuppressFinalize(this);
 		}
 		
+		public override String DN
+		{
+			get
+			{
+				return m_dn;
+			}
+		}
+
+		public override AttributeCollection Attributes
+		{
+			get
+			{
+				validateAttributeCollection();
+				return m_attributes;
+			}
+		}
+
+		public override unsafe void Delete()
+		{
+			checkDeleted();
+			m_connection.CheckConnection();
+			ushort* szDn = (ushort*)Marshal.StringToHGlobalUni(m_dn).ToPointer();
+			uint result;
+
+			try
+			{
+				result = Module.ldap_delete_sW(m_connection.GetLDAP(), szDn);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(new IntPtr(szDn));
+			}
+
+			if (0 != result)
+			{
+				throw new LdapNetworkLibraryException((int)result);
+			}
+
+			m_deleted = true;
+			validateAttributeCollection();
+			m_attributes.OnParentDeleted();
+			m_entryCollection.OnItemDeleted(this);
+		}
+
+		public void OnParentDeleted()
+		{
+			m_deleted = true;
+		}
+
+		/// <summary>
+		/// Gives the entry a new RDN under the same parent; the old RDN value is removed.
+		/// </summary>
+		public override void Rename(String rdn)
+		{
+			String[] parts = explodeDN();
+			String oldRdn = parts[0];
+
+			rename(rdn, null);
+			parts[0] = rdn;
+			m_dn = String.Join(",", parts);
+			notifyAttributeChanged(oldRdn, rdn);
+		}
+
+		/// <summary>
+		/// Puts the entry, with the same RDN, under another parent.
+		/// </summary>
+		public override void Move(String newParentDN)
+		{
+			String rdn = explodeDN()[0];
+
+			rename(rdn, newParentDN);
+			m_dn = rdn + "," + newParentDN;
+		}
+
+		private unsafe void rename(String rdn, String newParentDN)
+		{
+			checkDeleted();
+			m_connection.CheckConnection();
+			ushort* szDn = (ushort*)Marshal.StringToHGlobalUni(m_dn).ToPointer();
+			ushort* szRdn = (ushort*)Marshal.StringToHGlobalUni(rdn).ToPointer();
+			ushort* szParent = (ushort*)Marshal.StringToHGlobalUni(newParentDN).ToPointer();
+			uint result;
+
+			try
+			{
+				result = Module.ldap_rename_ext_sW(m_connection.GetLDAP(), szDn, szRdn, szParent, 1, null, null);
+			}
+			finally
+			{
+				Marshal.FreeHGlobal(new IntPtr(szDn));
+				Marshal.FreeHGlobal(new IntPtr(szRdn));
+				Marshal.FreeHGlobal(new IntPtr(szParent));
+			}
+
+			if (0 != result)
+			{
+				throw new LdapNetworkLibraryException((int)result);
+			}
+		}
+
+		/// <summary>
+		/// Splits the DN into its RDNs, the entry's own first.
+		/// </summary>
+		private unsafe String[] explodeDN()
+		{
+			ushort* szDn = (ushort*)Marshal.StringToHGlobalUni(m_dn).ToPointer();
+			ushort** parts = Module.ldap_explode_dnW(szDn, 0);
+			int count = 0;
+
+			Marshal.FreeHGlobal(new IntPtr(szDn));
+
+			while (null != parts[count])
+			{
+				count++;
+			}
+
+			String[] result = new String[count];
+
+			for (int i = 0; i < count; i++)
+			{
+				result[i] = new String((char*)parts[i]);
+			}
+
+			Module.ldap_value_freeW(parts);
+			return result;
+		}
+
+		private void checkDeleted()
+		{
+			if (m_deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+		}
+
 		private unsafe void validateAttributeCollection()
 		{
 			// Creates the attribute collection on first use so entries that are never inspected

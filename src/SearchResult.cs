@@ -13,6 +13,11 @@ namespace RalraRo.Ldap
 			m_disposed = false;
 		}
 		
+		public unsafe ldapmsg* GetMessageW()
+		{
+			return m_message;
+		}
+
 		public virtual unsafe void Dispose()
 		{
 			// Clearing the pointer makes a second Dispose harmless.

@@ -71,8 +71,8 @@ namespace RalraRo.Ldap
 				ppbvValues = Module.ldap_get_values_lenW(connection.GetLDAP(), entryMessage, szAttributeName);
 	
 				// The value array is null-terminated, and each value copies its bytes before the
-				// array is freed.
-				for (i=0;  null != (pGivenValue = *(ppbvValues + i)); i++)
+				// array is freed; an attributes-only result has no array at all.
+				for (i=0; null != ppbvValues && null != (pGivenValue = *(ppbvValues + i)); i++)
 				{
 					value = ValueImpl.CreateExisting(connection, searchResult, options,
 						impl, parentDn, attributeName, pGivenValue);
@@ -82,7 +82,10 @@ namespace RalraRo.Ldap
 
 				// Skipped if creating a value throws, in which case only the name string is
 				// released.
-				Module.ldap_value_free_len(ppbvValues);
+				if (null != ppbvValues)
+				{
+					Module.ldap_value_free_len(ppbvValues);
+				}
 			}
 			finally
 			{
@@ -136,6 +139,109 @@ namespace RalraRo.Ldap
 			GC.SuppressFinalize(this);
 		}
 		
+		public override Value Add(String newValue)
+		{
+			checkDeleted();
+			return add(ValueImpl.CreateNew(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, newValue));
+		}
+
+		public override Value Add(Byte[] newValue)
+		{
+			checkDeleted();
+			return add(ValueImpl.CreateNew(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, newValue));
+		}
+
+		public override Value AddFromFile(String filename)
+		{
+			checkDeleted();
+			return add(ValueImpl.CreateNewFromFile(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, filename));
+		}
+
+		public override int Count
+		{
+			get
+			{
+				return m_values.Count;
+			}
+		}
+
+		public override Value this[int index]
+		{
+			get
+			{
+				return (Value)m_values[index];
+			}
+		}
+
+		public override bool IsSynchronized
+		{
+			get
+			{
+				return false;
+			}
+		}
+
+		public override object SyncRoot
+		{
+			get
+			{
+				return this;
+			}
+		}
+
+		public override IEnumerator GetEnumerator()
+		{
+			return m_values.GetEnumerator();
+		}
+
+		/// <summary>
+		/// Drops a deleted value; once none is left the attribute is gone on the server, so the
+		/// attribute is told in turn.
+		/// </summary>
+		public void OnItemDeleted(ILdapCollectionItem item)
+		{
+			m_values.Remove(item);
+			if (0 == m_values.Count)
+			{
+				m_deleted = true;
+				m_parentAttribute.OnItemDeleted(this);
+			}
+		}
+
+		public void OnParentDeleted()
+		{
+			m_deleted = true;
+			foreach (ValueImpl value in m_values)
+			{
+				value.OnParentDeleted();
+			}
+		}
+
+		/// <summary>
+		/// Gives the value that was valueFrom the text valueTo, or adds valueTo locally when no
+		/// such value is loaded; nothing is written to the server.
+		/// </summary>
+		public void OnValueModified(String valueFrom, String valueTo)
+		{
+			foreach (ValueImpl value in m_values)
+			{
+				if (value.StringValue == valueFrom)
+				{
+					value.OnValueModified(valueTo);
+					return;
+				}
+			}
+			add(ValueImpl.CreateExisting(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, valueTo));
+		}
+
+		private void checkDeleted()
+		{
+			if (m_deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+		}
+
 		private Value add(Value value)
 		{
 			m_values.Add(value);

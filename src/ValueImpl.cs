@@ -119,6 +119,96 @@ namespace RalraRo.Ldap
 			setData(Utilities.GetEncodedBytes(newValue, m_options));
 		}
 		
+		public override Byte[] BinaryValue
+		{
+			get
+			{
+				return m_valueData;
+			}
+			set
+			{
+				checkDeleted();
+				changeValue(value);
+				setData(value);
+			}
+		}
+
+		public override String StringValue
+		{
+			get
+			{
+				return m_options.GetEncoding().GetString(m_valueData);
+			}
+			set
+			{
+				BinaryValue = Utilities.GetEncodedBytes(value, m_options);
+			}
+		}
+
+		public override int RawByteSize
+		{
+			get
+			{
+				return m_valueData.Length;
+			}
+		}
+
+		public override void ReadFromFile(String filename)
+		{
+			BinaryValue = Utilities.ReadFile(filename);
+		}
+
+		public override void WriteToFile(String filename)
+		{
+			Utilities.WriteToFile(filename, m_valueData);
+		}
+
+		/// <summary>
+		/// Deletes this value alone from the attribute on the server.
+		/// </summary>
+		public override void Delete()
+		{
+			checkDeleted();
+			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
+				new uint[] { Utilities.LDAP_MOD_DELETE }, new Byte[][] { m_valueData });
+			m_deleted = true;
+			m_valueCollection.OnItemDeleted(this);
+		}
+
+		private void setData(Byte[] data)
+		{
+			m_valueData = data;
+		}
+
+		private void addValue(Byte[] newValue)
+		{
+			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
+				new uint[] { Utilities.LDAP_MOD_ADD }, new Byte[][] { newValue });
+		}
+
+		private void changeValueUsingReplace(Byte[] newValue)
+		{
+			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
+				new uint[] { Utilities.LDAP_MOD_REPLACE }, new Byte[][] { newValue });
+		}
+
+		/// <summary>
+		/// One request removes the old value and adds the new one, so the other values stay.
+		/// </summary>
+		private void changeValueUsingAddRemove(Byte[] newValue)
+		{
+			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
+				new uint[] { Utilities.LDAP_MOD_DELETE, Utilities.LDAP_MOD_ADD }, new Byte[][] { m_valueData, newValue });
+		}
+
+		private void checkDeleted()
+		{
+			if (m_deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+		}
+
 		private unsafe void setData(sbyte* szByteBuffer, int iByteCount)
 		{
 			int i;
