@@ -166,6 +166,9 @@ LDAP *ldap_sslinitW(const unsigned short *host, unsigned int port, int secure)
 	free(h);
 	if (ldap_initialize(&ld, url) != LDAP_SUCCESS)
 		return NULL;
+	/* Mono's garbage collector stops threads with signals: a wait that they interrupt is
+	   resumed, as WLDAP32's is, instead of failing with LDAP_SERVER_DOWN. */
+	ldap_set_option(ld, LDAP_OPT_RESTART, LDAP_OPT_ON);
 	return ld;
 }
 
