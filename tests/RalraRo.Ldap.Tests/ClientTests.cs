@@ -52,7 +52,7 @@ namespace RalraRo.Ldap.Tests
 		{
 			using (Client client = server.Connect(new Client(), ssl: true))
 			{
-				Assert.Equal(1, client.Search(People, "(uid=bob)").Count);
+				Assert.Single(client.Search(People, "(uid=bob)"));
 			}
 		}
 
@@ -71,7 +71,7 @@ namespace RalraRo.Ldap.Tests
 		{
 			using (Client client = server.Connect())
 			{
-				Assert.Equal(1, client.Search(People, "(objectClass=*)", Scope.Base).Count);
+				Assert.Single(client.Search(People, "(objectClass=*)", Scope.Base));
 				Assert.Equal(4, client.Search(People, "(objectClass=*)", Scope.OneLevel).Count);
 				Assert.Equal(5, client.Search(People, "(objectClass=*)", Scope.SubTree).Count);
 			}
