@@ -263,7 +263,8 @@ unsigned short *ldap_next_attributeW(LDAP *ld, LDAPMessage *entry, BerElement *b
 	return attr_name(ldap_next_attribute(ld, entry, ber));
 }
 
-unsigned int ldap_value_free_len(struct wberval **vals)
+/* Frees a NULL-terminated array of this library's own copies. */
+static unsigned int free_array(void **vals)
 {
 	size_t i;
 
@@ -273,6 +274,11 @@ unsigned int ldap_value_free_len(struct wberval **vals)
 		free(vals);
 	}
 	return LDAP_SUCCESS;
+}
+
+unsigned int ldap_value_free_len(struct wberval **vals)
+{
+	return free_array((void **)vals);
 }
 
 struct wberval **ldap_get_values_lenW(LDAP *ld, LDAPMessage *entry, unsigned short *attr)
@@ -382,14 +388,7 @@ unsigned int ldap_rename_ext_sW(LDAP *ld, unsigned short *dn, unsigned short *ne
 
 unsigned int ldap_value_freeW(unsigned short **vals)
 {
-	size_t i;
-
-	if (vals) {
-		for (i = 0; vals[i]; i++)
-			free(vals[i]);
-		free(vals);
-	}
-	return LDAP_SUCCESS;
+	return free_array((void **)vals);
 }
 
 unsigned short **ldap_explode_dnW(unsigned short *dn, unsigned int notypes)

@@ -117,7 +117,7 @@ namespace RalraRo.Ldap.Tests
 			using (Client client = server.Connect())
 			{
 				EntryCollection entries = client.Search(People, "(sn=Archer)", Scope.OneLevel);
-				var copied = new Entry[entries.Count];
+				var copied = new Entry[2];
 				entries.CopyTo(copied, 0);
 				int seen = 0;
 				foreach (Entry entry in entries)
@@ -127,7 +127,8 @@ namespace RalraRo.Ldap.Tests
 				}
 				Assert.Equal(2, seen);
 
-				AttributeCollection attributes = Alice(client).Attributes;
+				Entry alice = Alice(client);
+				AttributeCollection attributes = alice.Attributes;
 				var copiedAttributes = new Attribute[attributes.Count];
 				attributes.CopyTo(copiedAttributes, 0);
 				int index = 0;
@@ -151,6 +152,7 @@ namespace RalraRo.Ldap.Tests
 				photo.WriteToFile(file);
 				Assert.Equal(bytes, File.ReadAllBytes(file));
 				File.Delete(file);
+				alice.Dispose();
 			}
 		}
 
