@@ -20,9 +20,9 @@ namespace RalraRo.Ldap
 		/// </summary>
 		public unsafe void Connect(String serverName, int port, String userName, String password, bool useSSL, Options options)
 		{
-			if ((int)RalraRo.Ldap.Port.DefaultPort == port)
+			if ((int)Port.DefaultPort == port)
 			{
-				port = (int)(useSSL ? RalraRo.Ldap.Port.SslPort : RalraRo.Ldap.Port.UnencryptedPort);
+				port = (int)(useSSL ? Port.SslPort : Port.UnencryptedPort);
 			}
 
 			ushort* szServer = (ushort*)Marshal.StringToHGlobalUni(serverName).ToPointer();
