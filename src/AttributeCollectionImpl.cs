@@ -46,7 +46,7 @@ namespace RalraRo.Ldap
 		/// </summary>
 		public override Attribute Add(String attributeName, String value)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			if (m_attributes.Exists(attributeName))
 			{
 				AttributeImpl attribute = m_attributes.GetItem(attributeName);
@@ -58,7 +58,7 @@ namespace RalraRo.Ldap
 
 		public override Attribute AddFromFile(String attributeName, String filename)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			if (m_attributes.Exists(attributeName))
 			{
 				AttributeImpl attribute = m_attributes.GetItem(attributeName);
@@ -134,14 +134,6 @@ namespace RalraRo.Ldap
 		{
 			m_attributes.Add(attribute);
 			return attribute;
-		}
-
-		private void checkDeleted()
-		{
-			if (m_deleted)
-			{
-				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
-			}
 		}
 
 		protected virtual void Dispose(bool disposing)

@@ -86,10 +86,7 @@ namespace RalraRo.Ldap
 		/// </summary>
 		public override void Delete()
 		{
-			if (m_deleted)
-			{
-				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
-			}
+			Utilities.CheckNotDeleted(m_deleted);
 			Utilities.Modify(m_connection, m_dn, m_name, new uint[] { Utilities.LDAP_MOD_DELETE }, new Byte[][] { null });
 			OnParentDeleted();
 			m_attributeCollection.OnItemDeleted(this);

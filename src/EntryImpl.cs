@@ -69,7 +69,7 @@ namespace RalraRo.Ldap
 
 		public override unsafe void Delete()
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			m_connection.CheckConnection();
 			ushort* szDn = (ushort*)Marshal.StringToHGlobalUni(m_dn).ToPointer();
 			uint result;
@@ -126,7 +126,7 @@ namespace RalraRo.Ldap
 
 		private unsafe void rename(String rdn, String newParentDN)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			m_connection.CheckConnection();
 			ushort* szDn = (ushort*)Marshal.StringToHGlobalUni(m_dn).ToPointer();
 			ushort* szRdn = (ushort*)Marshal.StringToHGlobalUni(rdn).ToPointer();
@@ -175,14 +175,6 @@ namespace RalraRo.Ldap
 
 			Module.ldap_value_freeW(parts);
 			return result;
-		}
-
-		private void checkDeleted()
-		{
-			if (m_deleted)
-			{
-				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
-			}
 		}
 
 		private unsafe void validateAttributeCollection()

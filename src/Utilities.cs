@@ -89,6 +89,17 @@ namespace RalraRo.Ldap
 			}
 		}
 
+		/// <summary>
+		/// What was deleted on the server refuses further changes.
+		/// </summary>
+		public static void CheckNotDeleted(bool deleted)
+		{
+			if (deleted)
+			{
+				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
+			}
+		}
+
 		public static Byte[] ReadFile(String filename)
 		{
 			// The reader owns the file stream, so closing it in finally also releases the file

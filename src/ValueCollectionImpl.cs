@@ -141,19 +141,19 @@ namespace RalraRo.Ldap
 		
 		public override Value Add(String newValue)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			return add(ValueImpl.CreateNew(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, newValue));
 		}
 
 		public override Value Add(Byte[] newValue)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			return add(ValueImpl.CreateNew(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, newValue));
 		}
 
 		public override Value AddFromFile(String filename)
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			return add(ValueImpl.CreateNewFromFile(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, filename));
 		}
 
@@ -232,14 +232,6 @@ namespace RalraRo.Ldap
 				}
 			}
 			add(ValueImpl.CreateExisting(m_connection, m_searchResult, m_options, this, m_entryDn, m_attributeName, valueTo));
-		}
-
-		private void checkDeleted()
-		{
-			if (m_deleted)
-			{
-				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
-			}
 		}
 
 		private Value add(Value value)

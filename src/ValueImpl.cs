@@ -127,7 +127,7 @@ namespace RalraRo.Ldap
 			}
 			set
 			{
-				checkDeleted();
+				Utilities.CheckNotDeleted(m_deleted);
 				changeValue(value);
 				setData(value);
 			}
@@ -168,7 +168,7 @@ namespace RalraRo.Ldap
 		/// </summary>
 		public override void Delete()
 		{
-			checkDeleted();
+			Utilities.CheckNotDeleted(m_deleted);
 			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
 				new uint[] { Utilities.LDAP_MOD_DELETE }, new Byte[][] { m_valueData });
 			m_deleted = true;
@@ -199,14 +199,6 @@ namespace RalraRo.Ldap
 		{
 			Utilities.Modify(m_connection, m_entryDn, m_attributeName,
 				new uint[] { Utilities.LDAP_MOD_DELETE, Utilities.LDAP_MOD_ADD }, new Byte[][] { m_valueData, newValue });
-		}
-
-		private void checkDeleted()
-		{
-			if (m_deleted)
-			{
-				throw new InvalidStateException(RalraRo.Resources.Get("ObjectDeleted"));
-			}
 		}
 
 		private unsafe void setData(sbyte* szByteBuffer, int iByteCount)
