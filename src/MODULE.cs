@@ -8,24 +8,25 @@ using System.Security;
 internal class Module
 {
 	/// <summary>
-	/// C runtime calls use Cdecl, so the caller cleans up the stack.
+	/// C runtime calls use Cdecl, so the caller cleans up the stack; the DLL entry point,
+	/// _CxxThrowException and the kernel and installer calls are stdcall and use Winapi.
 	/// </summary>
-	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_DllMainCRTStartup", CharSet = CharSet.None)]
+	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "_DllMainCRTStartup", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int _DllMainCRTStartup(void* p0, uint p1, void* p2);
 
-	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "Sleep", CharSet = CharSet.None)]
+	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "Sleep", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static void Sleep(uint p0);
 
-	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "InterlockedExchange", CharSet = CharSet.None)]
+	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "InterlockedExchange", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int InterlockedExchange(int* p0, int p1);
 
-	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetCurrentThreadId", CharSet = CharSet.None)]
+	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "GetCurrentThreadId", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static uint GetCurrentThreadId();
@@ -44,7 +45,7 @@ internal class Module
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
 
-	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "_CxxThrowException", CharSet = CharSet.None)]
+	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "_CxxThrowException", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
@@ -105,12 +106,12 @@ internal class Module
 	/// Takes a size argument that is both input and output, holding the buffer length in
 	/// characters.
 	/// </summary>
-	[DllImport("MSI.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "MsiGetComponentPathW", CharSet = CharSet.None)]
+	[DllImport("MSI.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "MsiGetComponentPathW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int MsiGetComponentPathW(ushort* p0, ushort* p1, ushort* p2, uint* p3);
 
-	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "GetLastError", CharSet = CharSet.None)]
+	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "GetLastError", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public extern static uint GetLastError();
