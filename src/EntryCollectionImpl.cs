@@ -246,7 +246,7 @@ namespace RalraRo.Ldap
 				m_entries = new ArrayList();
 
 				// Test the results.
-				ldapmsg * result = Module.ldap_first_entry(m_connection.GetLDAP(), m_searchResult.GetMessageW());
+				ldapmsg * result = Module.ldap_first_entry(m_connection.GetLDAP(), m_searchResult.GetMessage());
 				// A null first entry means the search matched nothing, leaving an empty list
 				// rather than a null one.
 				if (null != result)

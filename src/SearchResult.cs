@@ -13,7 +13,7 @@ namespace RalraRo.Ldap
 			m_disposed = false;
 		}
 		
-		public unsafe ldapmsg* GetMessageW()
+		public unsafe ldapmsg* GetMessage()
 		{
 			return m_message;
 		}
