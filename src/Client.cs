@@ -105,9 +105,8 @@ namespace RalraRo.Ldap
 		/// to port 389 for unencrypted connection and 636 for an SSL connection.</param>
 		public void Connect(string serverName)
 		{
-			// A port of -1 matches Port.DefaultPort and lets the lower layer choose 389 or 636
-			// from the SSL flag.
-			Connect(serverName, -1, string.Empty, string.Empty, false);
+			// Port.DefaultPort lets the lower layer choose 389 or 636 from the SSL flag.
+			Connect(serverName, (int)Port.DefaultPort, string.Empty, string.Empty, false);
 		}
 
 		/// <summary>
@@ -119,7 +118,7 @@ namespace RalraRo.Ldap
 		public void Connect(string serverName, bool useSSL)
 		{
 			// Empty strings for user and password are what make this an anonymous bind.
-			Connect(serverName, -1, string.Empty, string.Empty, useSSL);
+			Connect(serverName, (int)Port.DefaultPort, string.Empty, string.Empty, useSSL);
 		}
 
 		/// <summary>
@@ -134,7 +133,7 @@ namespace RalraRo.Ldap
 		{
 			// All connect overloads funnel into the five-argument form, so any change to
 			// connection setup belongs there.
-			Connect(serverName, -1, userName, password, useSSL);
+			Connect(serverName, (int)Port.DefaultPort, userName, password, useSSL);
 		}
 
 		/// <summary>
@@ -146,7 +145,7 @@ namespace RalraRo.Ldap
 		/// <param name="password">The password to use to connect to the Ldap server</param>
 		public void Connect(string serverName, string userName, string password)
 		{
-			Connect(serverName, -1, userName, password, false);
+			Connect(serverName, (int)Port.DefaultPort, userName, password, false);
 		}
 
 		/// <summary>

@@ -10,9 +10,9 @@ namespace RalraRo.Ldap
 	{
 		public Options()
 		{
-			// Defaults are protocol version 3, a size limit of 0 and UTF-8 text encoding.
+			// Defaults are protocol version 3, no search size limit and UTF-8 text encoding.
 			m_protocolVersion = ProtocolVersion.Version3;
-			m_searchSizeLimit = 0;
+			m_searchSizeLimit = Client.NoSearchLimit;
 			m_encoding = System.Text.Encoding.UTF8;
 			
 		}
