@@ -20,7 +20,7 @@ namespace RalraRo.Ldap
 			// The DN is copied into a managed string so the native buffer can be freed straight
 			// away.
 			ushort* pnwszDN = Module.ldap_get_dnW(m_connection.GetLDAP(), entryMessage);
-			m_dn = new String((char*)(pnwszDN));
+			m_dn = new String((char*)pnwszDN);
 			Module.ldap_memfreeW(pnwszDN);
 		}
 

@@ -57,8 +57,6 @@ namespace RalraRo.Ldap
 			ushort* szAttributeName;
 			int i;
 			berval* pGivenValue;
-			ushort* p;
-			RalraRo.Ldap.Value value;
 		
 			impl = new ValueCollectionImpl(connection, searchResult, options, attribute, parentDn, attributeName);
 
@@ -74,10 +72,8 @@ namespace RalraRo.Ldap
 				// array is freed; an attributes-only result has no array at all.
 				for (i=0; null != ppbvValues && null != (pGivenValue = *(ppbvValues + i)); i++)
 				{
-					value = ValueImpl.CreateExisting(connection, searchResult, options,
-						impl, parentDn, attributeName, pGivenValue);
-					
-					impl.m_values.Add(value);
+					impl.m_values.Add(ValueImpl.CreateExisting(connection, searchResult, options,
+						impl, parentDn, attributeName, pGivenValue));
 				}
 
 				// Skipped if creating a value throws, in which case only the name string is
@@ -89,8 +85,7 @@ namespace RalraRo.Ldap
 			}
 			finally
 			{
-				p = (ushort *)szAttributeName;
-				System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr((void *)p));
+				System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(szAttributeName));
 			}
 
 			return impl;
