@@ -14,17 +14,17 @@ internal class Module
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "_DllMainCRTStartup", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int _DllMainCRTStartup(void* p0, uint p1, void* p2);
+	public unsafe static extern int _DllMainCRTStartup(void* instance, uint reason, void* reserved);
 
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "Sleep", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public extern static void Sleep(uint p0);
+	public extern static void Sleep(uint milliseconds);
 
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "InterlockedExchange", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int InterlockedExchange(int* p0, int p1);
+	public unsafe static extern int InterlockedExchange(int* target, int value);
 
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "GetCurrentThreadId", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -38,22 +38,22 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_err2stringW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort* ldap_err2stringW(uint p0);
+	public unsafe static extern ushort* ldap_err2stringW(uint err);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxUnregisterExceptionObject", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
+	public unsafe static extern void __CxxUnregisterExceptionObject(void* frameInfo, int rethrow);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "_CxxThrowException", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
+	public unsafe static extern void _CxxThrowException(void* exceptionObject, _s__ThrowInfo* throwInfo);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxRegisterExceptionObject", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
+	public unsafe static extern int __CxxRegisterExceptionObject(void* exceptionPointers, void* frameInfo);
 
 	/// <summary>
 	/// The entry point is the mangled name of the 32-bit C++ global operator new, so this binding
@@ -62,7 +62,7 @@ internal class Module
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "??2@YAPAXI@Z", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void* @new(uint p0);
+	public unsafe static extern void* @new(uint size);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxQueryExceptionSize", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -72,12 +72,12 @@ internal class Module
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxDetectRethrow", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int __CxxDetectRethrow(void* p0);
+	public unsafe static extern int __CxxDetectRethrow(void* exceptionPointers);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "__CxxExceptionFilter", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
+	public unsafe static extern int __CxxExceptionFilter(void* exceptionPointers, void* type, int adjectives, void* buildCatchObject);
 
 	/// <summary>
 	/// The mangled name of the 32-bit global operator delete; memory from new must be released
@@ -86,7 +86,7 @@ internal class Module
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "??3@YAXPAX@Z", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void delete(void* p0);
+	public unsafe static extern void delete(void* block);
 
 	/// <summary>
 	/// wcscpy does no bounds checking, so the destination must already hold wcslen of the source
@@ -95,12 +95,12 @@ internal class Module
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcscpy", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort* wcscpy(ushort* p0, ushort* p1);
+	public unsafe static extern ushort* wcscpy(ushort* destination, ushort* source);
 
 	[DllImport("msvcr100.dll", CallingConvention = CallingConvention.Cdecl, EntryPoint = "wcslen", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint wcslen(ushort* p0);
+	public unsafe static extern uint wcslen(ushort* str);
 
 	/// <summary>
 	/// Takes a size argument that is both input and output, holding the buffer length in
@@ -109,7 +109,7 @@ internal class Module
 	[DllImport("MSI.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "MsiGetComponentPathW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int MsiGetComponentPathW(ushort* p0, ushort* p1, ushort* p2, uint* p3);
+	public unsafe static extern int MsiGetComponentPathW(ushort* product, ushort* component, ushort* pathBuffer, uint* bufferSize);
 
 	[DllImport("KERNEL32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "GetLastError", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -128,17 +128,17 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_msgfree", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_msgfree(ldapmsg* p0);
+	public unsafe static extern uint ldap_msgfree(ldapmsg* res);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_simple_bind_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_simple_bind_sW(ldap* p0, ushort* p1, ushort* p2);
+	public unsafe static extern uint ldap_simple_bind_sW(ldap* ld, ushort* dn, ushort* passwd);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_set_optionW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_set_optionW(ldap* p0, int p1, void* p2);
+	public unsafe static extern uint ldap_set_optionW(ldap* ld, int option, void* invalue);
 
 	/// <summary>
 	/// The W entry points take UTF-16 strings, which is why strings appear as ushort pointers.
@@ -146,7 +146,7 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_initW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ldap* ldap_initW(ushort* p0, uint p1);
+	public unsafe static extern ldap* ldap_initW(ushort* hostName, uint portNumber);
 
 	/// <summary>
 	/// The last argument chooses whether SSL is used.
@@ -154,22 +154,22 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_sslinitW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ldap* ldap_sslinitW(ushort* p0, uint p1, int p2);
+	public unsafe static extern ldap* ldap_sslinitW(ushort* hostName, uint portNumber, int secure);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_get_optionW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_get_optionW(ldap* p0, int p1, void* p2);
+	public unsafe static extern uint ldap_get_optionW(ldap* ld, int option, void* outvalue);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_unbind", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_unbind(ldap* p0);
+	public unsafe static extern uint ldap_unbind(ldap* ld);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_modify_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_modify_sW(ldap* p0, ushort* p1, ldapmodW** p2);
+	public unsafe static extern uint ldap_modify_sW(ldap* ld, ushort* dn, ldapmodW** mods);
 
 	/// <summary>
 	/// Strings returned by the library, such as attribute names and distinguished names, must be
@@ -178,7 +178,7 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_memfreeW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ldap_memfreeW(ushort* p0);
+	public unsafe static extern void ldap_memfreeW(ushort* block);
 
 	/// <summary>
 	/// The distinguished name is allocated by the library and must be released with ldap_memfreeW.
@@ -186,17 +186,17 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_get_dnW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort* ldap_get_dnW(ldap* p0, ldapmsg* p1);
+	public unsafe static extern ushort* ldap_get_dnW(ldap* ld, ldapmsg* entry);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_delete_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_delete_sW(ldap* p0, ushort* p1);
+	public unsafe static extern uint ldap_delete_sW(ldap* ld, ushort* dn);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_rename_ext_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_rename_ext_sW(ldap* p0, ushort* p1, ushort* p2, ushort* p3, int p4, ldapcontrolW** p5, ldapcontrolW** p6);
+	public unsafe static extern uint ldap_rename_ext_sW(ldap* ld, ushort* dn, ushort* newRdn, ushort* newParent, int deleteOldRdn, ldapcontrolW** serverControls, ldapcontrolW** clientControls);
 
 	/// <summary>
 	/// Releases value arrays returned as strings; arrays of length-counted values use
@@ -205,17 +205,17 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_value_freeW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_value_freeW(ushort** p0);
+	public unsafe static extern uint ldap_value_freeW(ushort** vals);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_explode_dnW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort** ldap_explode_dnW(ushort* p0, uint p1);
+	public unsafe static extern ushort** ldap_explode_dnW(ushort* dn, uint notypes);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_count_entries", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_count_entries(ldap* p0, ldapmsg* p1);
+	public unsafe static extern uint ldap_count_entries(ldap* ld, ldapmsg* res);
 
 	/// <summary>
 	/// Returns null after the last entry, which ends the walk over a result.
@@ -223,12 +223,12 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_next_entry", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ldapmsg* ldap_next_entry(ldap* p0, ldapmsg* p1);
+	public unsafe static extern ldapmsg* ldap_next_entry(ldap* ld, ldapmsg* entry);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_first_entry", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ldapmsg* ldap_first_entry(ldap* p0, ldapmsg* p1);
+	public unsafe static extern ldapmsg* ldap_first_entry(ldap* ld, ldapmsg* res);
 
 	/// <summary>
 	/// The timeout is a pointer to a timeval structure; a null pointer leaves the library default
@@ -237,17 +237,17 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_search_ext_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_search_ext_sW(ldap* p0, ushort* p1, uint p2, ushort* p3, ushort** p4, uint p5, ldapcontrolW** p6, ldapcontrolW** p7, l_timeval* p8, uint p9, ldapmsg** p10);
+	public unsafe static extern uint ldap_search_ext_sW(ldap* ld, ushort* @base, uint scope, ushort* filter, ushort** attrs, uint attrsonly, ldapcontrolW** serverControls, ldapcontrolW** clientControls, l_timeval* timeout, uint sizeLimit, ldapmsg** res);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_search_stW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_search_stW(ldap* p0, ushort* p1, uint p2, ushort* p3, ushort** p4, uint p5, l_timeval* p6, ldapmsg** p7);
+	public unsafe static extern uint ldap_search_stW(ldap* ld, ushort* @base, uint scope, ushort* filter, ushort** attrs, uint attrsonly, l_timeval* timeout, ldapmsg** res);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_add_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_add_sW(ldap* p0, ushort* p1, ldapmodW** p2);
+	public unsafe static extern uint ldap_add_sW(ldap* ld, ushort* dn, ldapmodW** attrs);
 
 	[DllImport("ADVAPI32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "CryptReleaseContext", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
@@ -287,12 +287,12 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_modify_ext_sW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_modify_ext_sW(ldap* p0, ushort* p1, ldapmodW** p2, ldapcontrolW** p3, ldapcontrolW** p4);
+	public unsafe static extern uint ldap_modify_ext_sW(ldap* ld, ushort* dn, ldapmodW** mods, ldapcontrolW** serverControls, ldapcontrolW** clientControls);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_value_free_len", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern uint ldap_value_free_len(berval** p0);
+	public unsafe static extern uint ldap_value_free_len(berval** vals);
 
 	/// <summary>
 	/// Returns length-counted values, which can hold binary data; they must be released with
@@ -301,7 +301,7 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_get_values_lenW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern berval** ldap_get_values_lenW(ldap* p0, ldapmsg* p1, ushort* p2);
+	public unsafe static extern berval** ldap_get_values_lenW(ldap* ld, ldapmsg* entry, ushort* attr);
 
 	/// <summary>
 	/// The berelement used to step through attributes must be released once the walk ends; the
@@ -310,12 +310,12 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ber_free", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void ber_free(berelement* p0, int p1);
+	public unsafe static extern void ber_free(berelement* ber, int freeBuffer);
 
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_next_attributeW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort* ldap_next_attributeW(ldap* p0, ldapmsg* p1, berelement* p2);
+	public unsafe static extern ushort* ldap_next_attributeW(ldap* ld, ldapmsg* entry, berelement* ber);
 
 	/// <summary>
 	/// Writes the berelement that must then be passed unchanged to ldap_next_attributeW.
@@ -323,5 +323,5 @@ internal class Module
 	[DllImport("WLDAP32.dll", CallingConvention = CallingConvention.Winapi, EntryPoint = "ldap_first_attributeW", CharSet = CharSet.None)]
 	[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern ushort* ldap_first_attributeW(ldap* p0, ldapmsg* p1, berelement** p2);
+	public unsafe static extern ushort* ldap_first_attributeW(ldap* ld, ldapmsg* entry, berelement** ber);
 }
