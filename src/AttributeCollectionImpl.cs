@@ -221,9 +221,9 @@ namespace RalraRo.Ldap
 				return Count;
 			}
 			
-			public AttributeImpl GetItem(String index)
+			public AttributeImpl GetItem(String name)
 			{
-				return (AttributeImpl)base.BaseGet(index);
+				return (AttributeImpl)base.BaseGet(name);
 			}
 			
 			public AttributeImpl GetItem(int index)

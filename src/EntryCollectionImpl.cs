@@ -191,16 +191,16 @@ namespace RalraRo.Ldap
 				if (disposing)
 				{
 					// Dispose managed resources
-					System.Collections.IEnumerator nm = this.GetEnumerator();
+					System.Collections.IEnumerator enumerator = this.GetEnumerator();
 					// Enumeration runs through GetEnumerator, so disposing a collection never
 					// enumerated first builds, and sorts, every entry only to dispose it.
-					if (nm.MoveNext())
+					if (enumerator.MoveNext())
 					{
 						do
 						{
-							((IDisposable)nm.Current).Dispose();
+							((IDisposable)enumerator.Current).Dispose();
 						}
-						while (nm.MoveNext());
+						while (enumerator.MoveNext());
 					}
 				}
 				// Force references to null.
@@ -246,23 +246,23 @@ namespace RalraRo.Ldap
 				m_entries = new ArrayList();
 
 				// Test the results.
-				ldapmsg * result = Module.ldap_first_entry(m_connection.GetLDAP(), m_searchResult.GetMessage());
+				ldapmsg * entryMessage = Module.ldap_first_entry(m_connection.GetLDAP(), m_searchResult.GetMessage());
 				// A null first entry means the search matched nothing, leaving an empty list
 				// rather than a null one.
-				if (null != result)
+				if (null != entryMessage)
 				{
-					// create an entry class with the result
+					// create an entry class with the entry message
 					do
 					{
 						// Each entry keeps the raw entry pointer, the connection and the result,
 						// and receives this collection so it can report itself removed.
-						RalraRo.Ldap.Entry entry = new EntryImpl(m_connection, m_searchResult, result, m_options, this);
+						RalraRo.Ldap.Entry entry = new EntryImpl(m_connection, m_searchResult, entryMessage, m_options, this);
 						m_entries.Add(entry);
 						// The next entry is found from the current one, so the walk visits entries
 						// in the order the server returned them.
-						result = Module.ldap_next_entry(m_connection.GetLDAP(), result);
+						entryMessage = Module.ldap_next_entry(m_connection.GetLDAP(), entryMessage);
 					}
-					while (null != result);
+					while (null != entryMessage);
 				}
 			}
 			// Set outside the branch so later calls never rebuild the list and lose entries
@@ -318,12 +318,12 @@ namespace RalraRo.Ldap
 				if (null != m_sortOrderList)
 				{
 					bool finished = false;
-					System.Collections.IEnumerator li = m_sortOrderList.GetEnumerator();
-					if (li.MoveNext())
+					System.Collections.IEnumerator levels = m_sortOrderList.GetEnumerator();
+					if (levels.MoveNext())
 					{
 						do
 						{
-							SortOrder order = (SortOrder)li.Current;
+							SortOrder order = (SortOrder)levels.Current;
 							string sz1 = getValue(((Entry)entry1).Attributes, order.m_attributeName);
 							string sz2 = getValue(((Entry)entry2).Attributes, order.m_attributeName);
 							// A missing attribute or one with no values gives null, and
@@ -343,7 +343,7 @@ namespace RalraRo.Ldap
 								finished = true;
 							}
 						}
-						while (li.MoveNext() && !finished);
+						while (levels.MoveNext() && !finished);
 					}
 				}
 				return iReturn;
